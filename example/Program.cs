@@ -33,7 +33,7 @@ public static class Program
     }
 
     // Builds the main menu as its scene holds it, starts the bootstrap and prints what it left.
-    private static void LoadMainMenu(GameObject prefab)
+    public static LevelManagerbootStrap LoadMainMenu(GameObject prefab)
     {
         SceneManager.LoadScene("MainMenu");
         GUIText nowScene = new GameObject("NowScene").AddComponent<GUIText>();
@@ -49,5 +49,6 @@ public static class Program
         Vector3 position = camera.transform.position;
         Console.WriteLine("Main menu: LevelManager " + (GameObject.Find("LevelManager") != null ? "exists" : "missing")
             + ", text \"" + nowScene.text + "\", camera (" + position.x + ", " + position.y + ", " + position.z + ")");
+        return bootStrap;
     }
 }

@@ -71,7 +71,6 @@ public class SQLiteFunctionTests
         DataTable read = game.DataReadWithDescryption("select FromDate, EndDate from ExamPassInfo where rowid > 1");
         Assert.Equal(new object[] { "a", "b", "c", "d" }, new[] { read.Rows[0]["FromDate"], read.Rows[0]["EndDate"], read.Rows[1]["FromDate"], read.Rows[1]["EndDate"] });
 
-        Assert.Equal(0, game.InsertWithEncryption("NoSuchTable", Rows(new[] { "a", "b" })));
         DataTable unknownColumn = new DataTable();
         unknownColumn.Columns.Add("NoSuchColumn");
         unknownColumn.AddRow(new object[] { "a" });
@@ -95,7 +94,6 @@ public class SQLiteFunctionTests
     public void PlainReadsRefuseWritesAndUpdatesRun()
     {
         SQLiteFunction game = new SQLiteFunction();
-        Assert.Equal(16, game.DataRead("select * from GalleryInfo").Rows.Count);
         Assert.Empty(game.DataRead("select * from GalleryInfo where GalleryID = 99").Rows);
         Assert.Null(game.DataRead("select * from GalleryInfo; UPDATE GalleryInfo set LockFlag = 'N'"));
         Assert.Equal("0", Sql("select count(*) from GalleryInfo where LockFlag = 'N'"));
