@@ -372,7 +372,14 @@ public class SQLiteFunction
 
         SqliteDatabase sqldb = new SqliteDatabase();
         sqldb.Open(sqlpath);
-        updateMessage = sqldb.ExecuteQuery(Query);
+        try
+        {
+            updateMessage = sqldb.ExecuteQuery(Query);
+        }
+        finally
+        {
+            sqldb.Close();
+        }
         if (updateMessage.Rows.Count > 0) return updateMessage;
         else return null;
     }

@@ -364,7 +364,14 @@ public class SQLiteFunctionNew
 	  DataTable dt = new DataTable();
 	   SqliteDatabase sqlDB = new SqliteDatabase();
 	   sqlDB.Open(sqlpath);
-	   dt=sqlDB.ExecuteQuery(Query);
+	   try
+	   {
+	    dt=sqlDB.ExecuteQuery(Query);
+	   }
+	   finally
+	   {
+	    sqlDB.Close();
+	   }
 
 	   if(dt.Rows.Count>0)
 	   {

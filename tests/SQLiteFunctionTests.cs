@@ -35,6 +35,17 @@ public class SQLiteFunctionTests
         return SqlOn(SQLiteFunction.FileName, sql, values);
     }
 
+    // The handles this process holds on a saved database, once the idle pooled connections are shut.
+    private static int OpenHandles(string fileName)
+    {
+        SqliteConnection.ClearAllPools();
+        string path = Path.Combine(Application.persistentDataPath, fileName);
+        int count = 0;
+        foreach (string fd in Directory.GetFiles("/proc/self/fd"))
+            if (new FileInfo(fd).LinkTarget == path) count++;
+        return count;
+    }
+
     private static DateTime PassEnd(string fileName)
     {
         return DateTime.Parse(SqlOn(fileName, "select EndDate from ExamPassInfo"));
@@ -100,6 +111,9 @@ public class SQLiteFunctionTests
 
         Assert.Null(game.DataUpdate("update GalleryInfo set LockFlag = 'N' where GalleryID = 2"));
         Assert.Equal("N", game.DataUpdate("select LockFlag from GalleryInfo where GalleryID = 2").Rows[0]["LockFlag"]);
+
+        new SQLiteFunctionNew().DataUpdate("update GalleryInfo set LockFlag = 'N' where GalleryID = 2");
+        Assert.Equal(0, OpenHandles(SQLiteFunctionNew.FileName));
     }
 
     [Fact]
