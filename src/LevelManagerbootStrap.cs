@@ -18,10 +18,10 @@ public class LevelManagerbootStrap : MonoBehaviour {
 			DontDestroyOnLoad(gameObject);
 		}else{
 			
-			LevelManager script1 = LM.GetComponent<LevelManager>();
+			LevelManager levelManager = LM.GetComponent<LevelManager>();
 			
-			float temX = script1.getCameraX();
-			float temZ = script1.getCameraZ();
+			float temX = levelManager.getCameraX();
+			float temZ = levelManager.getCameraZ();
             
             // An X of exactly 0 means no saved position, or the first view.
             if (temX == 0)

@@ -261,7 +261,7 @@ public class SQLiteFunction
 
         TempTable = sqldb.ExecuteQuery("select * from ExamScoreBest order by rowid");
 
-        int BestScoreEver = int.Parse(TempTable.Rows[0]["BestAgeEver"].ToString());
+        int BestAgeEver = int.Parse(TempTable.Rows[0]["BestAgeEver"].ToString());
         int MaxActionAmt = int.Parse(TempTable.Rows[0]["MaxActionAmt"].ToString());
         int MaxComboAmt = int.Parse(TempTable.Rows[0]["MaxComboAmt"].ToString());
         int ExamDayAmt = int.Parse(TempTable.Rows[0]["ExamDayAmt"].ToString());
@@ -305,7 +305,7 @@ public class SQLiteFunction
         string BestQuery = "update ExamScoreBest Set ExamTimeAmt=ExamTimeAmt+1";
 
         //檢查最佳歷程
-        if (int.Parse(TempAge) < BestScoreEver) {
+        if (int.Parse(TempAge) < BestAgeEver) {
             BestQuery += ",BestAgeEver=" + TempAge;
         }
         if (ActionAmt > MaxActionAmt) {

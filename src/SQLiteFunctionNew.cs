@@ -227,12 +227,12 @@ public class SQLiteFunctionNew
 	   SqliteDatabase sqlDB = new SqliteDatabase();
 	   sqlDB.Open(sqlpath);
 	   dt=sqlDB.ExecuteQuery("select * from ExamScoreRecord order by rowid desc");
-	   int today = int.Parse(dt.Rows[0]["ExamDate"].ToString());
+	   int lastExamDate = int.Parse(dt.Rows[0]["ExamDate"].ToString());
 	   
 	   int lastScore  = int.Parse(dt.Rows[0]["ExamScore"].ToString());
-	   int lsatExamAge  = int.Parse(dt.Rows[0]["ExamAge"].ToString());
+	   int lastExamAge  = int.Parse(dt.Rows[0]["ExamAge"].ToString());
 	   dtB = sqlDB.ExecuteQuery("select * from ExamScoreBest order by rowid");
-	   int old_score_old = int.Parse(dtB.Rows[0]["BestAgeEver"].ToString());
+	   int bestAgeEver = int.Parse(dtB.Rows[0]["BestAgeEver"].ToString());
 	   int score_act_best = int.Parse(dtB.Rows[0]["MaxActionAmt"].ToString());
 	   int score_combo_best = int.Parse(dtB.Rows[0]["MaxComboAmt"].ToString());
 	   int ExamDay = int.Parse(dtB.Rows[0]["ExamDayAmt"].ToString());
@@ -296,7 +296,7 @@ public class SQLiteFunctionNew
 	   returnScore[0]=newExamAge;
 	   
 	   string SQLString = "update ExamScoreBest Set ExamTimeAmt=ExamTimeAmt+1";
-	   if(int.Parse(newExamAge)<old_score_old)
+	   if(int.Parse(newExamAge)<bestAgeEver)
 	   {
 	     SQLString+=",BestAgeEver="+newExamAge;
 	   }
@@ -309,7 +309,7 @@ public class SQLiteFunctionNew
 	     SQLString+=",MaxComboAmt="+ComboAmt.ToString();
 	   }
 	   
-      if(today==yesterday_date)
+      if(lastExamDate==yesterday_date)
 	   {
 	     switch(ExamDayConsecutively)
 	     {
@@ -325,13 +325,13 @@ public class SQLiteFunctionNew
 	     }
 	     
 	     
-	     SQLString+=",ExamDayCAmt=ExamDayCAmt+1,ExamDayAmt=ExamDayAmt+1,BestAgeYesterday="+lsatExamAge.ToString();
+	     SQLString+=",ExamDayCAmt=ExamDayCAmt+1,ExamDayAmt=ExamDayAmt+1,BestAgeYesterday="+lastExamAge.ToString();
 	     string UpdateExamScore = "insert into ExamScoreRecord(ExamDate,ExamScore,ExamAge) values("+current_date+","+new_score+","+newExamAge+")";
 	     sqlDB.ExecuteQuery(UpdateExamScore);
 	     
 	     returnScore[1]="1"; //"1" score best
 	   }
-	  else if(today==current_date)
+	  else if(lastExamDate==current_date)
 	  {
 	    if(ExamScore>lastScore)
 	     {
