@@ -25,7 +25,7 @@ public class SQLiteFunction
         {
             try
             {
-                WWW loadDB = new WWW("jar:file://" + Application.dataPath + "!/assets/" + FileName);
+                WWW loadDB = new WWW(filepath);
                 while (!loadDB.isDone) { }
                 File.WriteAllBytes(newPath, loadDB.bytes);
                 sqlpath = newPath;
@@ -50,10 +50,9 @@ public class SQLiteFunction
         string QueryString = GetQueryStr(TableName, dt);
         if (testColumn(QueryString))
         {
-            DataTable tempdt = new DataTable();
             SqliteDatabase sqldb = new SqliteDatabase();
             sqldb.Open(sqlpath);
-            tempdt = sqldb.ExecuteQuery("select Count(*)'rowcount' from " + TableName);
+            DataTable tempdt = sqldb.ExecuteQuery("select Count(*)'rowcount' from " + TableName);
             //原有資料列個數
             AffectedRow = int.Parse(tempdt.Rows[0]["rowcount"].ToString());
 
@@ -79,7 +78,6 @@ public class SQLiteFunction
             }
 
             //最後影響資料表列數
-            tempdt = new DataTable();
             tempdt = sqldb.ExecuteQuery("select Count(*)'rowcount' from " + TableName);
             //新增的資料列個數
             AffectedRow = int.Parse(tempdt.Rows[0]["rowcount"].ToString()) - AffectedRow;
@@ -410,8 +408,7 @@ public class SQLiteFunction
                 sqldb.Close();
             }
 
-            if (dt.Rows.Count > 0) return dt;
-            else return dt;
+            return dt;
         }
         else
         {
@@ -547,8 +544,7 @@ public class SQLiteFunction
             return string.Empty;
         }
 
-        string DesQueryStr = string.Empty;
-        DesQueryStr = "select ";
+        string DesQueryStr = "select ";
         for (int i = 0; i < dt.Columns.Count; i++)
         {
             if (i == dt.Columns.Count - 1) DesQueryStr += dt.Columns[i].ToString();

@@ -45,16 +45,14 @@ public class SQLiteFunctionNew
         string s = GetQueryStr(TableName, dt);
         if (testColumn(s))
         {
-            DataTable dt2 = new DataTable();
             SqliteDatabase sqlDB = new SqliteDatabase();
             sqlDB.Open(sqlpath);
-            dt2 = sqlDB.ExecuteQuery("select Count(*)'rowcount' from " + TableName);
+            DataTable dt2 = sqlDB.ExecuteQuery("select Count(*)'rowcount' from " + TableName);
             oldCount = int.Parse(dt2.Rows[0]["rowcount"].ToString());
 
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                string InsSql = null;
-                InsSql = "Insert Into " + TableName + "(";
+                string InsSql = "Insert Into " + TableName + "(";
                 for (int j = 0; j < dt.Columns.Count; j++)
                 {
                     if (j == dt.Columns.Count - 1)
@@ -82,7 +80,6 @@ public class SQLiteFunctionNew
                 sqlDB.ExecuteNonQuery(InsSql);
                
             }
-            dt2 = new DataTable();
             dt2 = sqlDB.ExecuteQuery("select Count(*)'rowcount' from " + TableName);
             oldCount = int.Parse(dt2.Rows[0]["rowcount"].ToString()) - oldCount;
             sqlDB.Close();
@@ -409,14 +406,7 @@ public class SQLiteFunctionNew
                 sqlDB.Close();
             }
 
-            if (dt.Rows.Count > 0)
-            {
-                return dt;
-            }
-            else
-            {
-                return dt;
-            }
+            return dt;
         }
         else
         {
@@ -551,8 +541,7 @@ public class SQLiteFunctionNew
             Debug.Log("Table Name or column is null");
             return string.Empty;
         }
-        string s = string.Empty;
-        s = "select ";
+        string s = "select ";
         for (int i = 0; i < dt.Columns.Count; i++)
         {
             if (i == dt.Columns.Count - 1)
